@@ -104,7 +104,7 @@ public class GameAudio : MonoBehaviour
     {
         if (!music.clip) return;
         var st = gm.state;
-        float want = st == GameManager.State.Win || st == GameManager.State.Menu ||
+        float want = st == GameManager.State.Win || st == GameManager.State.Title ||
                      st == GameManager.State.Story || gm.paused
             ? MusicMenu
             : st == GameManager.State.Finale
@@ -235,7 +235,7 @@ public class GameAudio : MonoBehaviour
         if (gm) MusicUpdate(gm);
         if (!gm || !fl || !gm.player) return;
         float dt = Time.deltaTime;
-        bool playing = gm.state != GameManager.State.Menu;
+        bool playing = gm.state != GameManager.State.Title;
 
         Zone = ZoneAt(gm);
         var (wantClip, wantVol) = AmbFor(Zone);
