@@ -208,6 +208,7 @@ public static class Level
         b.glow.enabled = false;
         var hatch = new GameObject("Hatch").AddComponent<Hatch>();
         hatch.id = "hatch";
+        hatch.transform.position = new Vector3(410, y);
         Box("Lid", 405, 415, y - 0.5f, y, hatch.transform);
         Rope("hatch", 403, y + 0.6f);
         Box("Floor", 415, 421, y - 1.3f, y);

@@ -20,8 +20,13 @@ static class Play
     public static void Title() { File.Delete(prefs); Host.QuitRequested = false; Host.Load(0); Host.Frame(); Host.Sounds.Clear(); }
     /// Play from the title: Enter, then the story skipped with Esc.
     public static void Start() { Title(); Keys(1, "enter"); Frames(30); Keys(1, "esc"); }
-    /// Play in zone n, the flame put at (x, y) and standing there for a frame.
-    public static void At(int zone, float x, float y) { Start(); Gm.JumpToZone(zone); P.Respawn(new Vector3(x, y)); Frames(1); Host.Sounds.Clear(); }
+    /// Play in zone n with the flame put at (x, y).
+    public static void At(int zone, float x, float y) { Start(); Gm.JumpToZone(zone); Frames(1); P.Respawn(new Vector3(x, y)); Host.Sounds.Clear(); }
+    /// Frames with the flame held at (x, y), until done or n frames.
+    public static void Hold(float x, float y, int n, System.Func<bool> done = null)
+    {
+        for (int i = 0; i < n && !(done?.Invoke() ?? false); i++) { P.Respawn(new Vector3(x, y)); Frames(1); }
+    }
     public static void Keys(int n, params string[] keys) { for (int i = 0; i < n; i++) Host.Frame(keys); Host.LetGo(); }
     public static void Frames(int n) => Keys(n);
     public static void Click(float x, float y) { Host.Frame(null, new Vector2(x, y), true); Host.LetGo(); }

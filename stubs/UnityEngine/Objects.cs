@@ -18,7 +18,7 @@ namespace UnityEngine
 
     public class Object
     {
-        public string name;
+        public virtual string name { get; set; }
         internal bool destroyed;
 
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
@@ -133,6 +133,7 @@ namespace UnityEngine
         internal bool awoken, started;
         internal int seq;
         public GameObject gameObject => go;
+        public override string name { get => go.name; set => go.name = value; }
         public Transform transform => go.transform;
         public T GetComponent<T>() => go.GetComponent<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();
