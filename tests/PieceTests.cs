@@ -129,9 +129,11 @@ public class PieceTests
     {
         At(1, 44, 81.7f);
         var fan = Near<Fan>(46, 81.8f);
-        float f0 = F.fuel, minX = X;
+        var board = F.visual.GetComponent<Billboard>();
+        float f0 = F.fuel, minX = X, lean = 0;
         bool flapped = false;
-        for (int i = 0; i < 300; i++) { Frames(1); minX = Mathf.Min(minX, X); flapped |= fan.curtainWind.activeSelf; }
+        for (int i = 0; i < 300; i++) { Frames(1); minX = Mathf.Min(minX, X); lean = Mathf.Max(lean, board.roll); flapped |= fan.curtainWind.activeSelf; }
+        Assert.True(lean > 20);
         Assert.True(minX < 42);
         Assert.True(f0 - F.fuel > 0.25f);
         Assert.True(flapped);
@@ -363,6 +365,7 @@ public class PieceTests
         Assert.Equal(GameManager.State.Finale, Gm.state);
         Frames(60);
         Assert.True(Gm.fade > 0.5f);
+        Assert.True(Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).First(s => s.name == "Music").volume < 0.1f);
         Frames(120);
         Assert.True(fire.Lit && fire.bigFlame.activeSelf && Heard("BonfireIgnite"));
         Frames(140);
