@@ -101,11 +101,7 @@ public static class Level
         c.flameVis = Child(c.transform, "CandleFlame", Vector3.up * 0.5f);
     }
 
-    static Paper Paper(float x, float y)
-    {
-        var p = Piece<Paper>("Paper", x, y, 0.4f, 0.4f);
-        return p;
-    }
+    static Paper Paper(float x, float y) => Piece<Paper>("Paper", x, y, 0.4f, 0.4f);
 
     static Rope Rope(string id, float x, float y, bool trigger = true)
     {
@@ -198,13 +194,12 @@ public static class Level
         Bridge("shelf", global::Bridge.Kind.Shelf, 281, 287, y);
         Box("Floor", 287, 405, y - 1.3f, y);
         var b = Piece<Boiler>("Boiler", 376, y + 1.5f, 3, 3);
-        var boiler = b.gameObject;
-        Giver(boiler, 0.3f, false);
+        Giver(b.gameObject, 0.3f, false);
         b.ice = new[] { Ice(388, y + 1, 1, 2) };
         b.ice[0].heatOnly = true;
         b.drips = new[] { Drips(382, y + 5, 1.3f, 0.18f), Drips(385, y + 5, 1.7f, 0.18f) };
         b.pipes = new[] { Piece<MeshRenderer>("Pipe", 373, y + 3), Piece<MeshRenderer>("Pipe", 379, y + 3) };
-        b.glow = Child(boiler.transform, "Glow").AddComponent<Light>();
+        b.glow = Child(b.transform, "Glow").AddComponent<Light>();
         b.glow.enabled = false;
         var hatch = new GameObject("Hatch").AddComponent<Hatch>();
         hatch.id = "hatch";
@@ -255,8 +250,7 @@ public static class Level
     {
         var s = new GameObject("RaftStream").AddComponent<RaftStream>();
         s.xa = xa; s.xb = xb; s.top = Basement; s.dir = dir;
-        var mat = new Material(Resources.Load<Material>("SparkAdd")) { mainTexture = Texture2D.whiteTexture };
-        s.raftMat = mat;
+        s.raftMat = new Material(Resources.Load<Material>("SparkAdd")) { mainTexture = Texture2D.whiteTexture };
     }
 
     static void ForestZone()
@@ -284,12 +278,11 @@ public static class Level
         for (int i = 0; i < 4; i++) Box("Step", 350 + 5 * i, 354 + 5 * i, y, y + 2 + 2 * i);
         Box("Hill", 370, 421, y, 13.3f);
         var fire = Piece<Bonfire>("Bonfire", 411, 13.6f);
-        var pile = fire.gameObject;
-        Giver(pile, 0, true);
-        fire.bigFlame = Child(pile.transform, "BigFlame");
+        Giver(fire.gameObject, 0, true);
+        fire.bigFlame = Child(fire.transform, "BigFlame");
         fire.bigFlame.SetActive(false);
-        fire.snow = Child(pile.transform, "Snow");
-        fire.glow = Child(pile.transform, "Glow").AddComponent<Light>();
+        fire.snow = Child(fire.transform, "Snow");
+        fire.glow = Child(fire.transform, "Glow").AddComponent<Light>();
         fire.glow.enabled = false;
         fire.runes = new Renderer[] { Piece<MeshRenderer>("Rune", 405, 14.5f), Piece<MeshRenderer>("Rune", 417, 14.5f) };
         Box("Wall", 420, 421, y, 30);
