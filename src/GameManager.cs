@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour {
 		if (state == State.Story) StoryInput(k);
 		// R reloads in every state, including the title, the story and pause. Enter reloads only
 		// on the end screen.
-		if (k != null && (k.rKey.wasPressedThisFrame || (state == State.Win && k.enterKey.wasPressedThisFrame))) {
+		if (k != null && (k.rKey.wasPressedThisFrame || (state == State.Win && Time.frameCount != eatFrame && k.enterKey.wasPressedThisFrame))) {
 			// рестарт — перезагрузка сцены
 			SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 		}

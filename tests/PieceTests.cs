@@ -372,7 +372,8 @@ public class PieceTests
         Assert.False(F.Dead);
         Assert.Equal(GameManager.State.Story, Gm.state);
         Assert.True(Shows("Большой костёр горит."));
-        Frames(30); Keys(1, "esc"); Frames(1);
+        for (int i = 0; i < 4; i++) { Frames(30); Keys(1, "enter"); }
+        Frames(30);
         Assert.True(Shows("Не дай погаснуть"));
     }
 
